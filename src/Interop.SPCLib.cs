@@ -76,13 +76,11 @@ namespace SPCLib
                     this.Init();
                 }
                 _DISPCPlotEvents_SinkHelper sinkHelper = new _DISPCPlotEvents_SinkHelper();
-                int cookie = 0;
                 // The sink is advised before its delegate is set; an event arriving in between
                 // hits the null check in SPCEvent and is ignored.
-                this.m_ConnectionPoint.Advise(sinkHelper, out cookie);
                 // The cookie from Advise is the only key Unadvise accepts, so it is stored on the
                 // sink that owns it.
-                sinkHelper.m_dwCookie = cookie;
+                this.m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                 sinkHelper.m_SPCEventDelegate = handler;
                 this.m_aEventSinkHelpers.Add(sinkHelper);
             }
@@ -127,7 +125,6 @@ namespace SPCLib
 
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint tempCP = null;
             // These bytes are the interface GUID in little-endian field order; they must match the
             // GuidAttribute on _DISPCPlotEvents or no connection point is found.
             Guid tempGUID = new Guid(new byte[] {
@@ -147,8 +144,7 @@ namespace SPCLib
                         66,
                         212,
                         26});
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref tempGUID, out tempCP);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(tempCP));
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref tempGUID, out this.m_ConnectionPoint);
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
