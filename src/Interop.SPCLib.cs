@@ -45,7 +45,6 @@ namespace SPCLib
 
         /// <summary>
         /// Creates instance of event sink helper class that will handle native events thrown by underlying type.
-        /// Original public type name: _DISPCPlotEvents_SinkHelper
         /// </summary>
         internal _DISPCPlotEvents_SinkHelper()
         {
@@ -56,7 +55,6 @@ namespace SPCLib
 
     /// <summary>
     /// Provides strongly-typed events from originating object.
-    /// Original public type name: _DISPCPlotEvents_EventProvider
     /// </summary>
     internal sealed partial class _DISPCPlotEvents_EventProvider : System.IDisposable
     {
